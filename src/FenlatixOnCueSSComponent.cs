@@ -78,7 +78,6 @@ namespace CyneNix
                 req.Header.SetHeaderValue("Accept", "text/html");
                 req.Header.SetHeaderValue("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/45.0.2454.93 Safari/537.36");
                 req.RequestType = RequestType.Get;
-                string uri_base = req.Url.HostnameAndPort;
 
                 HttpClientResponse response = client.Dispatch(req);
                 if (response != null)

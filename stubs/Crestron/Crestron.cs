@@ -46,11 +46,6 @@ namespace Crestron.SimplSharp.Net.Http
         {
             Target = new Uri(url);
         }
-
-        public string HostnameAndPort
-        {
-            get { return Target.Host + ":" + Target.Port; }
-        }
     }
 
     public class HttpHeaders : Dictionary<string, string>
