@@ -69,10 +69,9 @@ namespace CyneNix
                 sendLock.Enter();
                 
                 HttpClientRequest req = new HttpClientRequest();
-                string url = "";
 
                 // cmd is appended as given, so callers must pass it already URL-safe.
-                url = "http://" + _address + ":" + _port + "/dvrcontrol.cgi?code=" + cmd;
+                string url = "http://" + _address + ":" + _port + "/dvrcontrol.cgi?code=" + cmd;
                 req.Url.Parse(url);
                 req.Header.SetHeaderValue("Authorization", "Basic " + credentials);
                 req.Header.SetHeaderValue("Accept", "text/html");
