@@ -2,7 +2,6 @@ using Crestron.SimplSharp;
 using Crestron.SimplSharp.Net.Http;
 using System;
 using System.Text;
-using CyneNix;
 
 namespace CyneNix
 {
@@ -40,7 +39,7 @@ namespace CyneNix
 
             // Basic auth token is built once here from "user:password" in UTF-8, so later requests
             // reuse it until settings change.
-            byte[] toEncodeAsBytes = System.Text.Encoding.UTF8.GetBytes(user + ":" + password);
+            byte[] toEncodeAsBytes = Encoding.UTF8.GetBytes(user + ":" + password);
             credentials = Convert.ToBase64String(toEncodeAsBytes);
 
             _username = user;
